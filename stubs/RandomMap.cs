@@ -160,7 +160,6 @@ public class Area {
 	readonly RandomMap map = RandomMap.current;
 	float minSize, maxSize;
 	(float, float)? location, playerLocation;
-	readonly List<Constraint> constraints = new List<Constraint>();
 
 	public string Name { get; }
 	public Area Parent { get; private set; }
@@ -180,7 +179,6 @@ public class Area {
 		maxSize = maxFraction;
 	}
 	public void AddToClass(Class areaClass) { Classes.Add(areaClass); }
-	public void AddConstraint(Constraint constraint) { constraints.Add(constraint); }
 
 	public bool Build() {
 		Size = map.RandFloat(minSize, maxSize);
@@ -190,7 +188,8 @@ public class Area {
 		return true;
 	}
 
-	// Shape, height and forest settings: the stand-in draws no terrain.
+	// Shape, height, forest and constraint settings: the stand-in draws no terrain and checks no constraint.
+	public void AddConstraint(Constraint constraint) {}
 	public void SetWarnFailure(bool warn) {}
 	public void SetQuest(bool quest) {}
 	public void SetCoherence(float coherence) {}
@@ -217,14 +216,14 @@ public class ObjectDef {
 	readonly string name;
 	readonly List<(string protounit, int count, float clusterDistance)> items = new List<(string, int, float)>();
 	readonly List<int> placed = new List<int>();
-	readonly List<Constraint> constraints = new List<Constraint>();
 	float minDistance, maxDistance;
 
 	public ObjectDef(string name) { this.name = name; }
 	public void AddItem(string protounit, int count, float clusterDistance) { items.Add((protounit, count, clusterDistance)); }
 	public void SetMinDistance(float meters) { minDistance = meters; }
 	public void SetMaxDistance(float meters) { maxDistance = meters; }
-	public void AddConstraint(Constraint constraint) { constraints.Add(constraint); }
+	// The stand-in checks no constraint and keeps every rotation.
+	public void AddConstraint(Constraint constraint) {}
 	public void SetForceFullRotation(bool force) {}
 
 	// Each placement picks a point between the min and max distance from (x, z); an item's first unit
