@@ -310,7 +310,7 @@ public partial class RMScript : RandomMap {
 			GetUnitPosition(docksPlayerTwo.GetUnitPlaced(ij), out posX, out posZ);
 			// Towers are placed around every placed dock, two per dock within 10 to 15 metres, so
 			// they must come after the docks are placed; docks that fail to place get no towers.
-			towersPlayerTwo.PlaceAtLoc(2, XMetersToFraction(posX), ZMetersToFraction(posZ), 2);
+			towersPlayerTwo.PlaceAtLoc((XMetersToFraction(posX) > 0.5f) ? 2 : 5, XMetersToFraction(posX), ZMetersToFraction(posZ), 2);
 		}
 		
 		ObjectDef navalPatrolPlayerTwo_a1 = new ObjectDef("Naval Patrol 1");
@@ -372,6 +372,9 @@ public partial class RMScript : RandomMap {
 				&& islandPositions.TrueForAll((Vector<float> v) => { return VectorDistance(temp, v) > islandDistance; }))
 			{
 				Area islandAreas = createNavalScenarioIsland(null, "Island" + i, temp.X, temp.Z, AreaTilesToFraction(1500), AreaTilesToFraction(1700), civString, false);
+				if(islandAreas == null) {
+					continue;
+				}
 				Area forestAreas = islandAreas.CreateChildArea("Island" + i + "forest");
 				forestAreas.SetWarnFailure(false);
 				forestAreas.SetSize(AreaTilesToFraction(80), AreaTilesToFraction(100));

@@ -54,6 +54,8 @@ public abstract class RandomMap {
 	public List<PlacedGrouping> Groupings { get; } = new List<PlacedGrouping>();
 	public Dictionary<(int, string), float> Resources { get; } = new Dictionary<(int, string), float>();
 	public List<Trigger> Triggers { get; } = new List<Trigger>();
+	// Names of the areas that the engine cannot fit, whose Build fails; none by default.
+	public Predicate<string> CannotFit { get; set; }
 
 	protected RandomMap() { current = this; }
 	public void SetSeed(int seed) { random = new Random(seed); }
@@ -181,6 +183,10 @@ public class Area {
 	public void AddToClass(Class areaClass) { Classes.Add(areaClass); }
 
 	public bool Build() {
+		if(map.CannotFit != null && map.CannotFit(Name)) {
+			RandomMap.print($"area {Name} failed");
+			return false;
+		}
 		Size = map.RandFloat(minSize, maxSize);
 		(X, Z) = location ?? playerLocation ?? (Parent != null ? (Parent.X, Parent.Z) : (map.RandFloat(0, 1), map.RandFloat(0, 1)));
 		map.register(this);

@@ -8,9 +8,9 @@ using Xunit;
 public class RMScriptTests {
 
 	// The scenario's lobby as the example gives it, then Main().
-	static RMScript run(bool humanThree) {
+	static RMScript run(bool humanThree, Predicate<string> cannotFit = null) {
 		Console.SetOut(TextWriter.Null);
-		RMScript map = new RMScript();
+		RMScript map = new RMScript() { CannotFit = cannotFit };
 		map.SetSeed(7);
 		map.AddPlayer(1, 1, true, "Gr");
 		if(humanThree) {
@@ -112,6 +112,10 @@ public class RMScriptTests {
 			Assert.Equal(4, map.Groupings.Single(g => g.Name == island.Name).Owner);
 		}
 		Assert.Contains(map.Areas, a => a.Name.StartsWith("Sandbar"));
+
+		RMScript unfit = run(false, name => Regex.IsMatch(name, @"^Island\d+$"));
+		Assert.DoesNotContain(unfit.Areas, a => a.Name.StartsWith("Island") && a.Name.EndsWith("forest"));
+		Assert.Contains(unfit.Areas, a => a.Name.StartsWith("Sandbar"));
 	}
 
 	[Fact]
