@@ -389,7 +389,7 @@ public partial class RMScript : RandomMap {
 				forestAreas.AddConstraint(avoidIslandCenter);
 				forestAreas.AddConstraint(mForestAvoidWater);
 				forestAreas.Build();
-				createSkirmishHuntables(grovesConstraints, "Island huntable" + i, dAttempts:(int)(1), dSheepGroups:(int)(5), dDeerGroups:(int)(8), dDeerTotal:AreaTilesToFraction(2800), sheeploc_X:(float)(temp.X), sheeploc_Z:(float)(temp.Z));
+				createSkirmishHuntables(grovesConstraints, "Island huntable" + i, dAttempts:1, dSheepGroups:5, dDeerGroups:8, dDeerTotal:AreaTilesToFraction(2800), sheeploc_X:temp.X, sheeploc_Z:temp.Z);
 				
 				islandPositions.Add(temp);
 			}
@@ -436,8 +436,8 @@ public partial class RMScript : RandomMap {
 		islandConstraints.Remove(mAvoidWater);
 		found = 0;
 		// Mine count doubles to 4 when player 3 is human, one pair for each human.
-		createGoldMine(goldConstraints, "GoldMine", ((playerThreeIsHuman == true) ? 4 : 2), 0.05f, 0.15f, 0.5f, 0.5f, mapMineSizes.eMaxMine);
-		createStoneMine(stoneConstraints, "StoneMine", ((playerThreeIsHuman == true) ? 4 : 2), 0.05f, 0.15f, 0.5f, 0.5f, mapMineSizes.eMaxMine);
+		createGoldMine(goldConstraints, "GoldMine", (playerThreeIsHuman ? 4 : 2), 0.05f, 0.15f, 0.5f, 0.5f, mapMineSizes.eMaxMine);
+		createStoneMine(stoneConstraints, "StoneMine", (playerThreeIsHuman ? 4 : 2), 0.05f, 0.15f, 0.5f, 0.5f, mapMineSizes.eMaxMine);
 
 		SetStatusText("", 0.80f);
 
