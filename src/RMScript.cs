@@ -415,7 +415,7 @@ public partial class RMScript : RandomMap {
 				&& VectorDistance(temp, teamTwoPlayer) > mapCenterMinimumDistance
 				&& islandPositions.TrueForAll((Vector<float> v) => { return VectorDistance(temp, v) > islandDistance; }))
 			{
-				Area bank_island = createNavalScenarioIsland(null, "Sandbar" + i, temp.X, temp.Z,  AreaTilesToFraction(150), AreaTilesToFraction(300), civString, true);
+				createNavalScenarioIsland(null, "Sandbar" + i, temp.X, temp.Z,  AreaTilesToFraction(150), AreaTilesToFraction(300), civString, true);
 			}
 			else if(found < 1000)
 			{
@@ -585,7 +585,6 @@ public partial class RMScript : RandomMap {
 	
 	Area createNavalScenarioIsland(List<Constraint> constraints, string islandName, float x, float z, float minFraction, float maxFraction, string alliancePrefix, bool sandbar)
 	{
-		int found = 0;
 		Constraint avoidGoldStone = new TypeDistanceConstraint("gold v stone island"+islandName, "MineGold", 6.0f);	
 		List<InfluencePoint> pointLocs = new List<InfluencePoint>();
 		// The spread of the extra influence points grows with the size range; for example min 0.01
@@ -637,10 +636,8 @@ public partial class RMScript : RandomMap {
 		// The non-short-circuit | evaluates Build() even for sandbars, so a sandbar is built and
 		// then returns null without a grove; callers must not use the return value for sandbars.
 		if(landMass.Build() == false | sandbar) {
-			found++;
 			return null;
 		}
-		found = 0;
 		int rng = RandInt(1,4);
 		string islandGroupingPath = string.Format("Shared_Alliance/Alliance_IslandDefense_Island0{0}", rng);
 		Grouping groveGrouping = new Grouping(islandName, islandGroupingPath);
