@@ -180,22 +180,22 @@ public partial class RMScript : RandomMap {
 		
 		// Builds start areas only for human-team players, and for player 3 only when that slot is
 		// human; enemy players get islands and no player area here.
-		for(int ief = 1; ief < cNumberPlayers; ief++)
+		for(int playerID = 1; playerID < cNumberPlayers; playerID++)
 		{
-			if(GetPlayerTeam(ief) == 2) {
+			if(GetPlayerTeam(playerID) == 2) {
 				continue;
 			}
-			if(ief == 3 && playerThreeIsHuman == false) {
+			if(playerID == 3 && playerThreeIsHuman == false) {
 				continue;
 			}
-			Area playerIslandArea = new Area("Player" + ief);
-			playerIslandArea.SetAsPlayersArea(ief);
+			Area playerIslandArea = new Area("Player" + playerID);
+			playerIslandArea.SetAsPlayersArea(playerID);
 			playerIslandArea.SetSize(AreaTilesToFraction(100), AreaTilesToFraction(100));
 			playerIslandArea.AddToClass(mClassPlayer);
 			playerIslandArea.SetCoherence(1.0f);
 			playerIslandArea.SetMinBlobs(1);
 			playerIslandArea.SetMaxBlobs(1);
-			playerIslandArea.SetToPlayerLoc(ief);
+			playerIslandArea.SetToPlayerLoc(playerID);
 			playerIslandArea.SetWarnFailure(false);
 			playerIslandArea.SetQuest(true);
 			playerIslandArea.Build();
@@ -282,15 +282,15 @@ public partial class RMScript : RandomMap {
 		Constraint towersWaterConstraint = new TerrainMaxDistanceConstraint("towers near water", "Water", true, 4.0f);
 		// The dock and tower types come from player 2's civilisation, but those units are also
 		// placed for player 5, so both enemies are assumed to share it.
-		Constraint civSpecific_a1 = new TypeDistanceConstraint("docks avoid docks", UtilsCH_GetCivFactory_NAV01(2), 30.0f);
-		Constraint civSpecific_d1 = new TypeDistanceConstraint("twers avoid twers", UtilsCH_GetGuardtower(2), 10.0f);
+		Constraint docksAvoidDocks = new TypeDistanceConstraint("docks avoid docks", UtilsCH_GetCivFactory_NAV01(2), 30.0f);
+		Constraint towersAvoidTowers = new TypeDistanceConstraint("twers avoid twers", UtilsCH_GetGuardtower(2), 10.0f);
 		
 		ObjectDef docksPlayerTwo = new ObjectDef("DOCKS");
 		docksPlayerTwo.AddItem(UtilsCH_GetCivFactory_NAV01(2), 1, 1.0f);
 		docksPlayerTwo.SetMinDistance(40);
 		docksPlayerTwo.SetMaxDistance(80);
 		docksPlayerTwo.AddConstraint(docksLandConstraint);
-		docksPlayerTwo.AddConstraint(civSpecific_a1);
+		docksPlayerTwo.AddConstraint(docksAvoidDocks);
 		docksPlayerTwo.SetForceFullRotation(true);
 		docksPlayerTwo.PlaceAtLoc(2, 0.895f, 0.895f, 1);
 		docksPlayerTwo.PlaceAtLoc(2, 0.876f, 0.876f, 1);
@@ -302,55 +302,55 @@ public partial class RMScript : RandomMap {
 		towersPlayerTwo.SetMinDistance(10);
 		towersPlayerTwo.SetMaxDistance(15);
 		towersPlayerTwo.AddConstraint(towersWaterConstraint);
-		towersPlayerTwo.AddConstraint(civSpecific_d1);
+		towersPlayerTwo.AddConstraint(towersAvoidTowers);
 		
-		for(int ij = 0; ij < docksPlayerTwo.GetNumberUnitsPlaced(); ij++) {
+		for(int dockIndex = 0; dockIndex < docksPlayerTwo.GetNumberUnitsPlaced(); dockIndex++) {
 			float posX = 0.0f;
 			float posZ = 0.0f;
-			GetUnitPosition(docksPlayerTwo.GetUnitPlaced(ij), out posX, out posZ);
+			GetUnitPosition(docksPlayerTwo.GetUnitPlaced(dockIndex), out posX, out posZ);
 			// Towers are placed around every placed dock, two per dock within 10 to 15 metres, so
 			// they must come after the docks are placed; docks that fail to place get no towers.
 			towersPlayerTwo.PlaceAtLoc((XMetersToFraction(posX) > 0.5f) ? 2 : 5, XMetersToFraction(posX), ZMetersToFraction(posZ), 2);
 		}
 		
-		ObjectDef navalPatrolPlayerTwo_a1 = new ObjectDef("Naval Patrol 1");
-		navalPatrolPlayerTwo_a1.AddItem("AINavalPoint1", 1, 0.0f);
-		navalPatrolPlayerTwo_a1.PlaceAtLoc(2, 0.732f, 0.935f, 1);
-		navalPatrolPlayerTwo_a1.PlaceAtLoc(5, 0.285f, 0.058f, 1);
+		ObjectDef navalPatrolOne = new ObjectDef("Naval Patrol 1");
+		navalPatrolOne.AddItem("AINavalPoint1", 1, 0.0f);
+		navalPatrolOne.PlaceAtLoc(2, 0.732f, 0.935f, 1);
+		navalPatrolOne.PlaceAtLoc(5, 0.285f, 0.058f, 1);
 
-		ObjectDef navalPatrolPlayerTwo_a2 = new ObjectDef("Naval Patrol 2");
-		navalPatrolPlayerTwo_a2.AddItem("AINavalPoint2", 1, 0.0f);
-		navalPatrolPlayerTwo_a2.PlaceAtLoc(2, 0.783f, 0.795f, 1);
-		navalPatrolPlayerTwo_a2.PlaceAtLoc(5, 0.226f, 0.183f, 1);
+		ObjectDef navalPatrolTwo = new ObjectDef("Naval Patrol 2");
+		navalPatrolTwo.AddItem("AINavalPoint2", 1, 0.0f);
+		navalPatrolTwo.PlaceAtLoc(2, 0.783f, 0.795f, 1);
+		navalPatrolTwo.PlaceAtLoc(5, 0.226f, 0.183f, 1);
 
-		ObjectDef navalPatrolPlayerTwo_a3 = new ObjectDef("Naval Patrol 3");
-		navalPatrolPlayerTwo_a3.AddItem("AINavalPoint3", 1, 0.0f);
-		navalPatrolPlayerTwo_a3.PlaceAtLoc(2, 0.942f, 0.734f, 1);
-		navalPatrolPlayerTwo_a3.PlaceAtLoc(5, 0.066f, 0.272f, 1);
+		ObjectDef navalPatrolThree = new ObjectDef("Naval Patrol 3");
+		navalPatrolThree.AddItem("AINavalPoint3", 1, 0.0f);
+		navalPatrolThree.PlaceAtLoc(2, 0.942f, 0.734f, 1);
+		navalPatrolThree.PlaceAtLoc(5, 0.066f, 0.272f, 1);
 
-		ObjectDef navalPatrolPlayerTwo_a4 = new ObjectDef("Naval Patrol 4");
-		navalPatrolPlayerTwo_a4.AddItem("AINavalPoint4", 1, 0.0f);
-		navalPatrolPlayerTwo_a4.PlaceAtLoc(2, 0.783f, 0.795f, 1);
-		navalPatrolPlayerTwo_a4.PlaceAtLoc(5, 0.226f, 0.183f, 1);
+		ObjectDef navalPatrolFour = new ObjectDef("Naval Patrol 4");
+		navalPatrolFour.AddItem("AINavalPoint4", 1, 0.0f);
+		navalPatrolFour.PlaceAtLoc(2, 0.783f, 0.795f, 1);
+		navalPatrolFour.PlaceAtLoc(5, 0.226f, 0.183f, 1);
 
 		SetStatusText("", 0.50f);
-		for(int ief = 1; ief < cNumberPlayers; ief++)
+		for(int playerID = 1; playerID < cNumberPlayers; playerID++)
 		{
-			if(GetPlayerTeam(ief) == 2) {
+			if(GetPlayerTeam(playerID) == 2) {
 				continue;
 			}
-			if(ief == 3 && playerThreeIsHuman == false) {
+			if(playerID == 3 && playerThreeIsHuman == false) {
 				continue;
 			}
-			placeNavalScenarioTreesOnIslands(ief, 1);
+			placeNavalScenarioTreesOnIslands(playerID, 1);
 		}
 		
 		SetStatusText("", 0.60f);
 		
 		List<Vector<float>> islandPositions = new List<Vector<float>>();
 		Vector<float> mapBase = new Vector<float>() {X = 0.5f, Z = 0.5f };
-		Vector<float> teamOnePlayer = new Vector<float>() {X = PlayerLocXFraction(2), Z = PlayerLocZFraction(2) };
-		Vector<float> teamTwoPlayer = new Vector<float>() {X = PlayerLocXFraction(5), Z = PlayerLocZFraction(5) };
+		Vector<float> playerTwoStart = new Vector<float>() {X = PlayerLocXFraction(2), Z = PlayerLocZFraction(2) };
+		Vector<float> playerFiveStart = new Vector<float>() {X = PlayerLocXFraction(5), Z = PlayerLocZFraction(5) };
 		float mapCenterMinimumDistance = 0.275f;
 		float islandDistance = 0.225f;
 		Constraint avoidIslandCenter = new ClassDistanceConstraint("avoid island centers", this.cStorehouseClass, 25.0f);
@@ -361,17 +361,17 @@ public partial class RMScript : RandomMap {
 		string civString = string.Format("A0{0}_", VariableGet("HumanAlliance", 1));
 		for(int i = 0; i < 7; i++)
 		{
-			Vector<float> temp = new Vector<float>() { X = RandFloat(0.075f, 0.925f), Z = RandFloat(0.075f, 0.925f) };
+			Vector<float> candidate = new Vector<float>() { X = RandFloat(0.075f, 0.925f), Z = RandFloat(0.075f, 0.925f) };
 			
 			// A candidate is accepted only if it lies beyond the minimum distance from the map
 			// centre and both enemy starts, and beyond islandDistance from every island already
 			// accepted.
-			if(VectorDistance(temp, mapBase) > mapCenterMinimumDistance
-				&& VectorDistance(temp, teamOnePlayer) > mapCenterMinimumDistance
-				&& VectorDistance(temp, teamTwoPlayer) > mapCenterMinimumDistance
-				&& islandPositions.TrueForAll((Vector<float> v) => { return VectorDistance(temp, v) > islandDistance; }))
+			if(VectorDistance(candidate, mapBase) > mapCenterMinimumDistance
+				&& VectorDistance(candidate, playerTwoStart) > mapCenterMinimumDistance
+				&& VectorDistance(candidate, playerFiveStart) > mapCenterMinimumDistance
+				&& islandPositions.TrueForAll((Vector<float> v) => { return VectorDistance(candidate, v) > islandDistance; }))
 			{
-				Area islandAreas = createNavalScenarioIsland(null, "Island" + i, temp.X, temp.Z, AreaTilesToFraction(1500), AreaTilesToFraction(1700), civString, false);
+				Area islandAreas = createNavalScenarioIsland(null, "Island" + i, candidate.X, candidate.Z, AreaTilesToFraction(1500), AreaTilesToFraction(1700), civString, false);
 				if(islandAreas == null) {
 					continue;
 				}
@@ -389,9 +389,9 @@ public partial class RMScript : RandomMap {
 				forestAreas.AddConstraint(avoidIslandCenter);
 				forestAreas.AddConstraint(mForestAvoidWater);
 				forestAreas.Build();
-				createSkirmishHuntables(grovesConstraints, "Island huntable" + i, dAttempts:1, dSheepGroups:5, dDeerGroups:8, dDeerTotal:AreaTilesToFraction(2800), sheeploc_X:temp.X, sheeploc_Z:temp.Z);
+				createSkirmishHuntables(grovesConstraints, "Island huntable" + i, dAttempts:1, dSheepGroups:5, dDeerGroups:8, dDeerTotal:AreaTilesToFraction(2800), sheeploc_X:candidate.X, sheeploc_Z:candidate.Z);
 				
-				islandPositions.Add(temp);
+				islandPositions.Add(candidate);
 			}
 			else if(found < 1000)
 			{
@@ -408,14 +408,14 @@ public partial class RMScript : RandomMap {
 		islandDistance = 0.085f;
 		for(int i = 0; i < 70; i++)
 		{
-			Vector<float> temp = new Vector<float>() { X = RandFloat(0.075f, 0.925f), Z = RandFloat(0.075f, 0.925f) };
+			Vector<float> candidate = new Vector<float>() { X = RandFloat(0.075f, 0.925f), Z = RandFloat(0.075f, 0.925f) };
 			
-			if(VectorDistance(temp, mapBase) > mapCenterMinimumDistance
-				&& VectorDistance(temp, teamOnePlayer) > mapCenterMinimumDistance
-				&& VectorDistance(temp, teamTwoPlayer) > mapCenterMinimumDistance
-				&& islandPositions.TrueForAll((Vector<float> v) => { return VectorDistance(temp, v) > islandDistance; }))
+			if(VectorDistance(candidate, mapBase) > mapCenterMinimumDistance
+				&& VectorDistance(candidate, playerTwoStart) > mapCenterMinimumDistance
+				&& VectorDistance(candidate, playerFiveStart) > mapCenterMinimumDistance
+				&& islandPositions.TrueForAll((Vector<float> v) => { return VectorDistance(candidate, v) > islandDistance; }))
 			{
-				createNavalScenarioIsland(null, "Sandbar" + i, temp.X, temp.Z,  AreaTilesToFraction(150), AreaTilesToFraction(300), civString, true);
+				createNavalScenarioIsland(null, "Sandbar" + i, candidate.X, candidate.Z,  AreaTilesToFraction(150), AreaTilesToFraction(300), civString, true);
 			}
 			else if(found < 1000)
 			{
